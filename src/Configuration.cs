@@ -41,9 +41,9 @@ namespace Umbra.ConfigurationManagement
         /// Default hotkeys, null until the matching GetDefault...HotKey call builds and caches
         /// them.
         /// </summary>
-        HotKey     defaulltSuspendHotKey   = null;
-        HotKey     defaulltTerminateHotKey = null;
-        HotKey     defaulltDisconnectHotKey = null;
+        HotKey     defaultSuspendHotKey    = null;
+        HotKey     defaultTerminateHotKey  = null;
+        HotKey     defaultDisconnectHotKey = null;
         MainWindow mainWindow              = null;
 
         /// <summary>
@@ -190,12 +190,12 @@ namespace Umbra.ConfigurationManagement
             JavaScriptSerializer reader = new JavaScriptSerializer();
             // The JSON is deserialized into the typed class but held as dynamic, so the member
             // accesses below bind at run time.
-            dynamic deserialsed = reader.Deserialize<ConfigurationCast>(serializedConfiguration);
+            dynamic deserialized = reader.Deserialize<ConfigurationCast>(serializedConfiguration);
 
             // A file whose hotkey count differs from three is ignored entirely, leaving the shared
             // object and the controls unchanged. A file without a hotkeys array makes this line
             // throw, and the public caller reports the error.
-            if (configurationToSerialize.hotkeys.Length != deserialsed.hotkeys.Length)
+            if (configurationToSerialize.hotkeys.Length != deserialized.hotkeys.Length)
             {
                 return;
             }
@@ -205,12 +205,12 @@ namespace Umbra.ConfigurationManagement
             for (int i = 0; i < configurationToSerialize.hotkeys.Length; i++)
             {
                 configurationToSerialize.hotkeys[i] = new HotKey();
-                configurationToSerialize.hotkeys[i].CombinedModifiers = (uint)deserialsed.hotkeys[i].CombinedModifiers;
-                configurationToSerialize.hotkeys[i].SetKey ((Key)deserialsed.hotkeys[i].Key);
+                configurationToSerialize.hotkeys[i].CombinedModifiers = (uint)deserialized.hotkeys[i].CombinedModifiers;
+                configurationToSerialize.hotkeys[i].SetKey ((Key)deserialized.hotkeys[i].Key);
             }
-            configurationToSerialize.dropDelay = deserialsed.dropDelay;
-            configurationToSerialize.suspendInterval = deserialsed.suspendInterval;
-            configurationToSerialize.selectedAdapter = deserialsed.selectedAdapter;
+            configurationToSerialize.dropDelay = deserialized.dropDelay;
+            configurationToSerialize.suspendInterval = deserialized.suspendInterval;
+            configurationToSerialize.selectedAdapter = deserialized.selectedAdapter;
 
             // Values are written back into the controls in the same slot order used when saving.
             HotKeyHelp.SetHotkeyBox(mainWindow?.hotkeyBox_Suspend,    configurationToSerialize.hotkeys[0]);
@@ -312,11 +312,11 @@ namespace Umbra.ConfigurationManagement
         /// Failures are reported rather than thrown, so path resolution continues even if the
         /// delete fails.
         /// </summary>
-        private void DeleteConfigurationFile(string localConfigurationPath)
+        private void DeleteConfigurationFile(string configurationFilePath)
         {
             try
             {
-                File.Delete(localConfigurationPath);
+                File.Delete(configurationFilePath);
             }
             catch (Exception ex)
             {
@@ -330,13 +330,13 @@ namespace Umbra.ConfigurationManagement
         /// </summary>
         public HotKey GetDefaultSuspendHotKey()
         {
-            if (defaulltSuspendHotKey != null) return defaulltSuspendHotKey;
+            if (defaultSuspendHotKey != null) return defaultSuspendHotKey;
 
-            defaulltSuspendHotKey = new HotKey();
-            defaulltSuspendHotKey.CombinedModifiers = (uint)(ModifierKeys.Control | ModifierKeys.Shift);
-            defaulltSuspendHotKey.SetKey(Key.Back);
+            defaultSuspendHotKey = new HotKey();
+            defaultSuspendHotKey.CombinedModifiers = (uint)(ModifierKeys.Control | ModifierKeys.Shift);
+            defaultSuspendHotKey.SetKey(Key.Back);
 
-            return defaulltSuspendHotKey;
+            return defaultSuspendHotKey;
         }
 
         /// <summary>
@@ -344,13 +344,13 @@ namespace Umbra.ConfigurationManagement
         /// </summary>
         public HotKey GetDefaultTerminateHotKey()
         {
-            if (defaulltTerminateHotKey != null) return defaulltTerminateHotKey;
+            if (defaultTerminateHotKey != null) return defaultTerminateHotKey;
 
-            defaulltTerminateHotKey = new HotKey();
-            defaulltTerminateHotKey.CombinedModifiers = (uint)(ModifierKeys.Control | ModifierKeys.Shift);
-            defaulltTerminateHotKey.SetKey(Key.Delete);
+            defaultTerminateHotKey = new HotKey();
+            defaultTerminateHotKey.CombinedModifiers = (uint)(ModifierKeys.Control | ModifierKeys.Shift);
+            defaultTerminateHotKey.SetKey(Key.Delete);
 
-            return defaulltTerminateHotKey;
+            return defaultTerminateHotKey;
         }
 
         /// <summary>
@@ -358,13 +358,13 @@ namespace Umbra.ConfigurationManagement
         /// </summary>
         public HotKey GetDefaultDisconnectHotKey()
         {
-            if (defaulltDisconnectHotKey != null) return defaulltDisconnectHotKey;
+            if (defaultDisconnectHotKey != null) return defaultDisconnectHotKey;
 
-            defaulltDisconnectHotKey = new HotKey();
-            defaulltDisconnectHotKey.CombinedModifiers = (uint)(ModifierKeys.Control | ModifierKeys.Shift);
-            defaulltDisconnectHotKey.SetKey(Key.Return);
+            defaultDisconnectHotKey = new HotKey();
+            defaultDisconnectHotKey.CombinedModifiers = (uint)(ModifierKeys.Control | ModifierKeys.Shift);
+            defaultDisconnectHotKey.SetKey(Key.Return);
 
-            return defaulltDisconnectHotKey;
+            return defaultDisconnectHotKey;
         }
     }
 }
