@@ -201,12 +201,12 @@ namespace Umbra.ConfigurationManagement
             }
 
             // Each slot gets a new HotKey built from the stored modifiers and key code, with the
-            // key number cast back to the WPF Key enum.
+            // key code already read back as the WPF Key enum.
             for (int i = 0; i < configurationToSerialize.hotkeys.Length; i++)
             {
                 configurationToSerialize.hotkeys[i] = new HotKey();
-                configurationToSerialize.hotkeys[i].CombinedModifiers = (uint)deserialized.hotkeys[i].CombinedModifiers;
-                configurationToSerialize.hotkeys[i].SetKey ((Key)deserialized.hotkeys[i].Key);
+                configurationToSerialize.hotkeys[i].CombinedModifiers = deserialized.hotkeys[i].CombinedModifiers;
+                configurationToSerialize.hotkeys[i].SetKey (deserialized.hotkeys[i].Key);
             }
             configurationToSerialize.dropDelay = deserialized.dropDelay;
             configurationToSerialize.suspendInterval = deserialized.suspendInterval;
