@@ -238,7 +238,7 @@ namespace Umbra.ConfigurationManagement
 
             if (File.Exists(localConfigurationPath))
             {
-                // If local configuration is selected and file exists - delete the local file.
+                // If global configuration is selected and the local file exists - delete the local file.
                 if (1 == selection)
                 {
                     DeleteConfigurationFile(localConfigurationPath);
@@ -273,7 +273,7 @@ namespace Umbra.ConfigurationManagement
             // is returned, even though no local file exists yet.
             if (Directory.Exists(globalConfigurationDirectory) && File.Exists(globalConfigurationPath))
             {
-                // If global configuration is selected and file exists - delete the global file and return the local path
+                // If local configuration is selected and the global file exists - delete the global file and return the local path
                 if (0 == selection)
                 {
                     DeleteConfigurationFile(globalConfigurationPath);
